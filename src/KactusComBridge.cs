@@ -400,18 +400,18 @@ namespace KactusBridge
             }
             catch (CommunicationException fex)
             {
-                // On a communication failure or timeout the method returns 0, the value documented
-                // as no error. It sets p_data_out to 0 instead of an array and puts the failure
-                // text in p_txtError. Callers must check p_txtError, not only the return value.
+                // On a communication failure or timeout the method returns 1, the value documented
+                // for an error. It sets p_data_out to 0 instead of an array and puts the failure
+                // text in p_txtError.
                 p_data_out = 0;
                 p_txtError = fex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException fex)
             {
                 p_data_out = 0;
                 p_txtError = fex.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception e)
             {
