@@ -59,8 +59,9 @@ namespace KactusBridge
             g_valueA = valueA;
             g_valueB = valueB;
             ServiceWrapper<KactusBridge.ServiceReference.IBridgeService> _wrapper = new ServiceWrapper<KactusBridge.ServiceReference.IBridgeService>(valueA, valueB);
-            // Each call replaces the channel without closing the previous one. Only the latest
-            // channel is closed by Dispose.
+            // Each call aborts the previous channel, which may be faulted, before replacing it.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = _wrapper.Channel;
 
         }
@@ -126,17 +127,10 @@ namespace KactusBridge
             }
             catch (TimeoutException ex)
             {
-                // Timeouts are retried the same way as dropped connections for this method. Most
-                // other methods report a timeout with the inactivity message and do not reconnect.
+                // A timeout reconnects but does not send the delta again, because the server may
+                // already have applied it. It is reported with the inactivity message.
                 InicializaServer();
-
-                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (returnValue == null)
-                {
-                    return System.DBNull.Value;
-                }
-                return returnValue;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception e)
             {
@@ -660,17 +654,10 @@ namespace KactusBridge
             }
             catch (TimeoutException ex)
             {
-                // A timeout also triggers reconnection and a second execution, with the same risk
-                // of running the statement twice.
+                // A timeout reconnects but does not run the statement again, because the server may
+                // already have run it. It is reported with the inactivity message.
                 InicializaServer();
-
-                object[] _DataIN1 = (object[])pDataIN;
-                object[] _DataOUT1;
-
-                int returnVal1 = com.EjecutarSQL(_DataIN1, out _DataOUT1, out pStError);
-
-                pDataOUT = _DataOUT1;
-                return returnVal1;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception e)
             {

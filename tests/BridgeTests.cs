@@ -146,13 +146,17 @@ public class BridgeTests : IDisposable
     {
         Login(bridge);
         Sql("CREATE TABLE reconnect_test (v TEXT)");
-        object param = DBNull.Value, owner = null;
+        object param = DBNull.Value, owner = null, dataOut;
         int count;
+        string error;
+        // Mono reports the dropped connection as a timeout, after which a write is not sent again.
         Restart();
+        Assert.Equal("System.TimeoutException" + Inactivity, Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates("reconnect_test", "v\nx", 0, out count, ref owner)).Message);
         Assert.Equal(DBNull.Value, bridge.AS_ApplyUpdates("reconnect_test", "v\na", 0, out count, ref owner));
         Restart();
         Assert.Equal("v\na", bridge.AS_GetRecords("reconnect_test", -1, out count, 0, "", ref param, ref owner));
         Restart();
+        Assert.Equal("System.TimeoutException  " + Inactivity, Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "INSERT INTO reconnect_test VALUES ('y')" }, out dataOut, out error)).Message);
         Assert.Equal(new object[] { "a" }, Sql("SELECT v FROM reconnect_test"));
     }
 
