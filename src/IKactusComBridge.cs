@@ -16,7 +16,7 @@ namespace KactusBridge
         /// <summary>
         /// This must be called first. It creates the channel that every other member uses.
         /// </summary>
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String servidor, String puerto);
         #endregion
         #region Metodos Invocados
         /// <summary>

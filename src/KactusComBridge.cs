@@ -20,8 +20,8 @@ namespace KactusBridge
         private object g_data_in;
         private object g_data_out;
         private String g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         #endregion
         #region Metodos Públicos
         private readonly String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
@@ -41,7 +41,7 @@ namespace KactusBridge
             // then replays the last input passed to ProgramLogin. The service contract requires a
             // session, so a new channel starts without the earlier login. Both Set_Appserver and
             // ProgramLogin must have run on this instance before any retry path is reached.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             //Si la conexion se pierde por X razon, se ejecuta el programlogin por defecto para evitar mayores problemas
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
@@ -50,15 +50,15 @@ namespace KactusBridge
         /// <summary>
         /// Inicializa los atributos del objeto WCF.
         /// </summary>
-        /// <param name="valueA">IP o Nombre del Servidor</param>
-        /// <param name="valueB">Puerto del Servidor</param>
-        public void Set_Appserver(string valueA, string valueB)
+        /// <param name="servidor">IP o Nombre del Servidor</param>
+        /// <param name="puerto">Puerto del Servidor</param>
+        public void Set_Appserver(string servidor, string puerto)
         {
             // Kept so InicializaServer can build a new channel after a communication failure or
             // timeout without the caller supplying them again.
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<KactusBridge.ServiceReference.IBridgeService> _wrapper = new ServiceWrapper<KactusBridge.ServiceReference.IBridgeService>(valueA, valueB);
+            g_servidor = servidor;
+            g_puerto = puerto;
+            ServiceWrapper<KactusBridge.ServiceReference.IBridgeService> _wrapper = new ServiceWrapper<KactusBridge.ServiceReference.IBridgeService>(servidor, puerto);
             // Each call aborts the previous channel, which may be faulted, before replacing it.
             if (com != null)
                 ((IClientChannel)com).Abort();

@@ -10,11 +10,11 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        /// <param name="valueA">IP o Nombre del Servidor</param>
-        /// <param name="valueB">Puerto del Servidor</param>
-        public ServiceWrapper(String valueA, String valueB)
+        /// <param name="servidor">IP o Nombre del Servidor</param>
+        /// <param name="puerto">Puerto del Servidor</param>
+        public ServiceWrapper(String servidor, String puerto)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/"));
             Channel = factory.CreateChannel();
         }
     }
