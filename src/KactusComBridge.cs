@@ -189,7 +189,7 @@ namespace KactusBridge
 
                 return returnValue;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
 
@@ -392,19 +392,19 @@ namespace KactusBridge
 
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (CommunicationException fex)
+            catch (CommunicationException ex)
             {
                 // On a communication failure or timeout the method returns 1, the value documented
                 // for an error. It sets p_data_out to 0 instead of an array and puts the failure
                 // text in p_txtError.
                 p_data_out = 0;
-                p_txtError = fex.Message;
+                p_txtError = ex.Message;
                 return 1;
             }
-            catch (TimeoutException fex)
+            catch (TimeoutException ex)
             {
                 p_data_out = 0;
-                p_txtError = fex.Message;
+                p_txtError = ex.Message;
                 return 1;
             }
             catch (System.Exception e)
@@ -442,16 +442,16 @@ namespace KactusBridge
 
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (CommunicationException FaultE)
+            catch (CommunicationException ex)
             {
 
                 // No reconnection happens here. Both communication failures and timeouts are
                 // reported with the inactivity message.
-                throw new COMException(FaultE.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + Message);
             }
-            catch (TimeoutException FaultE)
+            catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(FaultE.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception e)
             {
@@ -472,15 +472,15 @@ namespace KactusBridge
 
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (CommunicationException FaultE)
+            catch (CommunicationException ex)
             {
                 // A single double space separates the type name from the message, unlike the
                 // earlier methods, which concatenate them directly.
-                throw new COMException(FaultE.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException FaultE)
+            catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(FaultE.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception e)
             {
@@ -501,14 +501,14 @@ namespace KactusBridge
 
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (CommunicationException FaultE)
+            catch (CommunicationException ex)
             {
-                throw new COMException(FaultE.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
 
             }
-            catch (TimeoutException FaultE)
+            catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(FaultE.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception e)
             {
@@ -535,15 +535,15 @@ namespace KactusBridge
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
         
-            catch (CommunicationException FaultE)
+            catch (CommunicationException ex)
             {
-                throw new COMException(FaultE.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
              
             }
         
-            catch (TimeoutException FaultE)
+            catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(FaultE.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception e)
             {
@@ -568,14 +568,14 @@ namespace KactusBridge
 
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (CommunicationException FaultE)
+            catch (CommunicationException ex)
             {
-                throw new COMException(FaultE.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
 
             }
-            catch (TimeoutException FaultE)
+            catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(FaultE.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception e)
             {
@@ -599,14 +599,14 @@ namespace KactusBridge
 
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (CommunicationException FaultE)
+            catch (CommunicationException ex)
             {
-                throw new COMException(FaultE.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
 
             }
-            catch (TimeoutException FaultE)
+            catch (TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(FaultE.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (System.Exception e)
             {
