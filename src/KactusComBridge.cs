@@ -560,8 +560,7 @@ namespace KactusBridge
                 // pDataIN must be an array. A Null or scalar value is reported as an
                 // InvalidCastException wrapped in a COMException.
                 object[] _DataIN = (object[])pDataIN;
-                int returnVal = com.GenerarRMT(_DataIN);
-                return returnVal;
+                return com.GenerarRMT(_DataIN);
             }
             catch (FaultException ex)
             {
@@ -642,15 +641,14 @@ namespace KactusBridge
                 // the server before the connection failed, the SQL may run twice.
                 InicializaServer();
 
-                // The input is cast again for the retry because the first try block's locals are
-                // not in scope here.
-                object[] _DataIN1 = (object[])pDataIN;
-                object[] _DataOUT1;
+                // The input is cast again for the retry because the compiler does not count the
+                // try block's assignment as done here.
+                _DataIN = (object[])pDataIN;
 
-                int returnVal1 = com.EjecutarSQL(_DataIN1, out _DataOUT1, out pStError);
+                returnVal = com.EjecutarSQL(_DataIN, out _DataOUT, out pStError);
 
-                pDataOUT = _DataOUT1;
-                return returnVal1;
+                pDataOUT = _DataOUT;
+                return returnVal;
             }
             catch (TimeoutException ex)
             {
